@@ -137,7 +137,7 @@ public class AreaColorBlock : Block
 		{
 			return;
 		}
-		if(level.state != Level.State.Finished && level.state != Level.State.Normal)
+		if(level.state != Level.State.GameWon && level.state != Level.State.Normal)
 		{
 			return;
 		}

@@ -230,7 +230,7 @@ public abstract class Block : AnimatedBehaviour
 		
 		foreach(var c in level.connectors)
 		{
-			if(c.state == State.Normal)
+			if(c.state == Connector.State.Normal)
 			{
 				if((c.block1 == block1 && c.block2 == block2) || (c.block1 == block2 && c.block2 == block1))
 				{

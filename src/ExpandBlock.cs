@@ -207,8 +207,8 @@ public class ExpandBlock : Block {
 
     protected override void Update() {
         base.Update();
-        // Motion stops while the level is in any state other than Normal or Init.
-        if (level.state != Level.State.Normal && level.state != Level.State.Init) {
+        // Motion stops while the level is in any state other than Normal or Starting.
+        if (level.state != Level.State.Normal && level.state != Level.State.Starting) {
             return;
         }
         switch (state) {

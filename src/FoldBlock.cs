@@ -426,7 +426,7 @@ public class FoldBlock : Block {
 
     protected override void Update() {
         base.Update();
-        if (state != State.Folding || (level.state != Level.State.Normal && level.state != Level.State.Init)) {
+        if (state != State.Folding || (level.state != Level.State.Normal && level.state != Level.State.Starting)) {
             return;
         }
         Vector3 vector = foldTargetBlock.transform.localPosition - transform.localPosition;

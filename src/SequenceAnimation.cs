@@ -11,7 +11,7 @@ public class SequenceAnimation : ObjectAnimation<object> {
 	private int runs;
 	private bool repeat;
 	
-	public SequenceAnimation(GenericAnimation[] animations) : this(null, false, -1, animations) {
+	public SequenceAnimation(params GenericAnimation[] animations) : this(null, false, -1, animations) {
 	}
 	
 	public SequenceAnimation(object target, GenericAnimation[] animations) : this(target, false, -1, animations) {
