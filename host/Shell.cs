@@ -130,11 +130,11 @@ public class Shell {
 		}
 		foreach (GameObject o in objects) {
 			Text text = o.GetComponent<Text>();
-			if (text != null && text.text != "" && Visible(o.transform, text.color.a)) {
+			if (text != null && !string.IsNullOrEmpty(text.text) && Visible(o.transform, text.color.a)) {
 				s.AppendLine($"text {o.name} \"{Escape(text.text)}\" alpha {text.color.a:0.##}");
 			}
 			TextMesh textMesh = o.GetComponent<TextMesh>();
-			if (textMesh != null && textMesh.text != "" && textMesh.color.a >= 0.01f) {
+			if (textMesh != null && !string.IsNullOrEmpty(textMesh.text) && textMesh.color.a >= 0.01f) {
 				Vector3 p = Camera.main.WorldToScreenPoint(o.transform.position);
 				s.AppendLine($"textmesh {o.name} \"{Escape(textMesh.text)}\" alpha {textMesh.color.a:0.##} at {p.x:0} {p.y:0}");
 			}

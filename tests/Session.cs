@@ -14,7 +14,8 @@ public sealed class Session {
 	public readonly string SaveFolder;
 
 	/// <summary>A fresh game with an empty save; with a scene, straight into it as the scene before would load it.</summary>
-	public Session(string scene = null, int world = 1, int level = 0, bool end = false, string saveFolder = null) {
+	/// <summary>A layout, when given, is played in place of the first level of world 1.</summary>
+	public Session(string scene = null, int world = 1, int level = 0, bool end = false, string saveFolder = null, string layout = null) {
 		typeof(PlayerData).GetField("sharedInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		LevelController.worldId = world;
 		LevelController.levelIndex = level;
@@ -22,6 +23,16 @@ public sealed class Session {
 		LevelSelectionController.worldId = world;
 		SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Shell = new Shell(SaveFolder, Output);
+		if (layout != null) {
+			string resources = Path.Combine(SaveFolder, "Resources");
+			foreach (string file in Directory.GetFiles(Engine.resourcesPath, "*", SearchOption.AllDirectories)) {
+				string copy = Path.Combine(resources, Path.GetRelativePath(Engine.resourcesPath, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			File.WriteAllText(Path.Combine(resources, "Level1-1.txt"), layout);
+			Engine.resourcesPath = resources;
+		}
 		if (scene != null) {
 			Engine.LoadScene(scene);
 		}

@@ -38,6 +38,7 @@ namespace UnityEngine {
 		public static void Reset() {
 			foreach (GameObject o in objects) {
 				o.destroyed = true;
+				o.components.ForEach(c => c.destroyed = true);
 			}
 			objects.Clear();
 			behaviours.Clear();
