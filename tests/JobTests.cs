@@ -116,16 +116,16 @@ public class JobTests {
 		Assert.Contains("text TutorialText \"Tap a block", s.Show());
 		Assert.Equal(new[] { Block.Color.Red, Block.Color.Blue }, GameObject.Find("LevelTarget").GetComponent<LevelTarget>().targetBlocks.Select(b => b.color));
 		s.Do("wait 1.5");
-		Assert.Equal(0.7f, s.Block(4, 4).transform.FindChild("TappableIndicator").localScale.x, 2);
-		Assert.Null(s.Block(5, 4).transform.FindChild("TappableIndicator"));
+		Assert.Equal(0.7f, s.Block(3, 4).transform.FindChild("TappableIndicator").localScale.x, 2);
+		Assert.Null(s.Block(4, 4).transform.FindChild("TappableIndicator"));
 		Transform hand = GameObject.Find("HelpHand").transform;
 		Assert.Equal(1, hand.GetComponent<MeshRenderer>().materials[0].color.a, 1);
-		Assert.Equal(4, hand.localPosition.x);
+		Assert.Equal(3, hand.localPosition.x);
 	}
 
 	[Fact]
 	public void WinningSlidesTheBlocksIntoTheTargetsSavesAndOpensTheNextLevel() {
-		Session s = new Session("Game").Do("wait 1").Tap(4, 4).Tap(6, 6, 0.5f);
+		Session s = new Session("Game").Do("wait 1").Tap(3, 4).Tap(7, 7, 0.5f);
 		Assert.Equal(Level.State.GameWon, s.Level().state);
 		s.Do("wait 6");
 		Assert.Equal(2, Played("BlockSlide"));
@@ -172,7 +172,7 @@ public class JobTests {
 			PlayerData.SharedInstance.GetWorldDataByIndex(i).GetLevelData(0).OnCompleted();
 			PlayerData.SharedInstance.GetWorldDataByIndex(i).GetLevelData(1).OnCompleted();
 		}
-		s.Do("wait 1").Tap(3, 3).Tap(8, 6, 4);
+		s.Do("wait 1").Tap(10, 4).Tap(4, 6, 4);
 		Assert.Equal("WorldSelection", Engine.sceneName);
 		Assert.True(PlayerData.SharedInstance.GetWorldDataById(666).visible);
 		s.Do("wait 8");
@@ -190,7 +190,7 @@ public class JobTests {
 
 	[Fact]
 	public void ProgressIsSavedAndLoadedAcrossRuns() {
-		Session s = new Session("Game").Do("wait 1").Tap(4, 4).Tap(6, 6, 4);
+		Session s = new Session("Game").Do("wait 1").Tap(3, 4).Tap(7, 7, 4);
 		new Session(saveFolder: s.SaveFolder);
 		Assert.True(PlayerData.SharedInstance.GetWorldDataById(1).GetLevelData(0).IsCompleted());
 		Assert.False(PlayerData.SharedInstance.GetWorldDataById(1).GetLevelData(1).IsCompleted());

@@ -16,7 +16,7 @@ public class RuleTests {
 
 	[Fact]
 	public void OnlyTheEndOfAGroupFoldsAndTheChainCollapsesIntoTheLastBlock() {
-		Session s = new Session("Game").Do("wait 1.5");
+		Session s = Play("Fold 4 4 Red\nFold 5 4 Red\nFold 6 4 Red\nFold 6 6 Blue\nFold 7 6 Blue\n");
 		s.Block(5, 4).OnClick();
 		s.Do("wait 1");
 		Assert.Equal(5, s.Level().blocks.Count);
@@ -69,8 +69,8 @@ public class RuleTests {
 
 	[Fact]
 	public void ARotateBlockTurnsWhatIsInItsRadiusAndSwingsBackOnACollision() {
-		Session s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, 5);
-		Assert.Equal("RNoColor(6,5) FRed(6,6) FRed(5,6)", s.Blocks());
+		Session s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, -1);
+		Assert.Equal("RNoColor(6,-1) FRed(6,0) FRed(6,1) FRed(5,0)", s.Blocks());
 		s = Play("Rotate 5 5 1 cw\nFold 6 5 Red\nFold 6 6 Blue\nFold 9 9 Red\n").Tap(5, 5);
 		Assert.Equal("RNoColor(5,5) FRed(6,5) FBlue(6,6) FRed(9,9)", s.Blocks());
 		Assert.Contains("Collision", AudioSource.played);
@@ -98,8 +98,8 @@ public class RuleTests {
 		s.Do("click Undo", "wait 1");
 		Assert.Equal("ERed(4,4) FRed(8,4) FRed(8,5)", s.Blocks());
 		Assert.Equal(Orientation.Right, ((ExpandBlock)s.Block(4, 4)).expandOrientation);
-		s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, 5).Do("click Undo", "wait 1");
-		Assert.Equal("RNoColor(6,5) FRed(7,5) FRed(5,6)", s.Blocks());
+		s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, -1).Do("click Undo", "wait 1");
+		Assert.Equal("RNoColor(6,-1) FRed(7,-1) FRed(8,-1) FRed(5,0)", s.Blocks());
 		s = new Session("Game", world: 666).Do("wait 1.5").Tap(5, 7, 3).Do("click Undo", "wait 1");
 		Assert.Equal("ABlack(5,7) FRed(4,4) FRed(5,4) FBlue(6,4)", s.Blocks());
 		s = new Session("Game", layout: File.ReadAllText(Path.Combine(Engine.resourcesPath, "Level1-2.txt"))).Do("wait 1.5").Tap(5, -1).Do("click Undo", "wait 1");
@@ -123,7 +123,7 @@ public class RuleTests {
 		s.Do("wait 1.5").Tap(6, 0).Tap(6, 2, 8);
 		Assert.Equal("Game", Engine.sceneName);
 		Assert.True(LevelController.isEnd);
-		Assert.Equal("FRed(3,3) FRed(4,3) FRed(5,3) FRed(5,4) FRed(5,5) FBlue(8,6) FBlue(8,7) FBlue(9,7)", s.Blocks());
+		Assert.Equal("FRed(9,4) FRed(8,4) FRed(9,5) FRed(8,5) FRed(10,4) FRed(9,6) FBlue(4,6) FBlue(4,7) FBlue(5,7)", s.Blocks());
 		s = new Session("Game", world: 666, level: 1);
 		for (int i = 0; i < 5; i++) {
 			Complete(i, 0, 1);
@@ -140,7 +140,7 @@ public class RuleTests {
 		s.Do("wait 1.5").Tap(5, -1).Tap(6, -2).Tap(2, 3, 8);
 		Assert.Equal("Game", Engine.sceneName);
 		Assert.Equal(0, LevelController.levelIndex);
-		Assert.Equal(5, s.Level().blocks.Count);
+		Assert.Equal(8, s.Level().blocks.Count);
 	}
 
 	[Fact]
