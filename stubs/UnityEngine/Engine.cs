@@ -84,7 +84,7 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Runs a build; the Awakes of what it adds come after it, with every field set.</summary>
-		public static T Build<T>(Func<T> build) {
+		private static T Build<T>(Func<T> build) {
 			building++;
 			T result;
 			try {
@@ -261,9 +261,7 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		private static System.Random random = new System.Random();
-
-		public static void InitState(int seed) => random = new System.Random(seed);
+		private static readonly System.Random random = new System.Random();
 
 		/// <summary>The maximum is excluded.</summary>
 		public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);

@@ -84,7 +84,6 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 		public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
 
 		/// <summary>The first active object of that name.</summary>
@@ -128,7 +127,6 @@ namespace UnityEngine {
 		}
 
 		public Transform root => parentTransform == null ? this : parentTransform.root;
-		public int childCount => children.Count;
 
 		public void SetParent(Transform newParent) => SetParent(newParent, true);
 
