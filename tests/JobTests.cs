@@ -91,6 +91,15 @@ public class JobTests {
 		Assert.Equal("Game", Engine.sceneName);
 		Assert.Equal(2, LevelController.worldId);
 		Assert.Equal(0, LevelController.levelIndex);
+		s = new Session();
+		for (int i = 0; i < 5; i++) {
+			PlayerData.SharedInstance.GetWorldDataByIndex(i).GetLevelData(0).OnCompleted();
+			PlayerData.SharedInstance.GetWorldDataByIndex(i).GetLevelData(1).OnCompleted();
+		}
+		Engine.LoadScene("WorldSelection");
+		s.Do("wait 2", "tap 640 360", "wait 3");
+		Assert.Equal("LevelSelection", Engine.sceneName);
+		Assert.Equal(1, LevelSelectionController.worldId);
 	}
 
 	[Fact]
@@ -163,6 +172,8 @@ public class JobTests {
 		Assert.Equal(4, s.Level().blocks.Count);
 		s.Do("click Pause", "wait 1", "click Back", "wait 3");
 		Assert.Equal("LevelSelection", Engine.sceneName);
+		new Session("Game", end: true).Do("wait 1", "click Pause", "wait 1", "click Back", "wait 3");
+		Assert.Equal("Main", Engine.sceneName);
 	}
 
 	[Fact]
