@@ -155,6 +155,6 @@ public class RuleTests {
 		Assert.Equal(new[] { 1, 2, 3, 4, 5, 666 }, loaded.Select(w => w.id));
 		Assert.True(loaded[1].GetLevelData(0).IsCompleted());
 		Assert.False(PlayerData.SharedInstance.GetWorldDataById(666).visible);
-		Assert.Equal(2, PlayerData.SharedInstance.GetWorldDataById(666).GetFirstIncompleteLevelIndex() + 2);
+		Assert.Equal(0, PlayerData.SharedInstance.GetWorldDataById(666).CompletedLevels());
 	}
 }
