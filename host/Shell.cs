@@ -1,6 +1,7 @@
 // The host's commands, one a line: wait S, tap X Y, drag X1 Y1 X2 Y2, click NAME, show, quit. They run
 // frames and turn input into the taps and button clicks a player makes; show prints what the screen holds.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -88,28 +89,18 @@ public class Shell {
 		button.onClick.Invoke();
 	}
 
-	private static bool TakesTaps(Transform t) {
-		for (; t != null; t = t.parent) {
-			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if (group != null && !group.blocksRaycasts) {
-				return false;
-			}
-		}
-		return true;
-	}
+	private static bool TakesTaps(Transform t) => CanvasGroups(t).All(group => group.blocksRaycasts);
 
 	/// <summary>Seen only while it and every canvas group above it have some alpha.</summary>
-	private static bool Visible(Transform t, float alpha) {
-		if (alpha < 0.01f) {
-			return false;
-		}
+	private static bool Visible(Transform t, float alpha) => alpha >= 0.01f && CanvasGroups(t).All(group => group.alpha >= 0.01f);
+
+	private static IEnumerable<CanvasGroup> CanvasGroups(Transform t) {
 		for (; t != null; t = t.parent) {
 			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if (group != null && group.alpha < 0.01f) {
-				return false;
+			if (group != null) {
+				yield return group;
 			}
 		}
-		return true;
 	}
 
 	public string Show() {
