@@ -79,6 +79,7 @@ public class LevelController : SceneController
 			helpHand.Hide();
 			tutorialText.Hide();
 			block.OnClick();
+			ToggleButton(undoButton, level.stateManager.CanRevert());
 		}
 	}
 
@@ -121,6 +122,7 @@ public class LevelController : SceneController
 		OnButtonClick(() =>
 		{
 			level.stateManager.RevertToSavedState();
+			ToggleButton(undoButton, level.stateManager.CanRevert());
 		});
 	}
 

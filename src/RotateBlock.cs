@@ -23,6 +23,8 @@ public class RotateBlock : Block {
     this.clockwise = clockwise;
     rotatingBlocks = new List<Block>();
     otherBlocks = new List<Block>();
+    // A block reused from the cache drops the area tiles of its earlier life.
+    if (areaTransforms != null) foreach (Transform areaTransform in areaTransforms) Destroy(areaTransform.gameObject);
     areaTransforms = new List<Transform>();
   }
 

@@ -157,7 +157,10 @@ public class JobTests {
 
 	[Fact]
 	public void UndoRestartPauseAndBack() {
-		Session s = new Session("Game", world: 3).Do("wait 1").Tap(4, 4).Do("click Undo", "wait 1");
+		Session s = new Session("Game", world: 3).Do("wait 1").Tap(4, 4);
+		Assert.Contains("image Undo UndoButton alpha 1", s.Show());
+		s.Do("click Undo", "wait 1");
+		Assert.DoesNotContain("image Undo", s.Show());
 		Assert.Equal("FRed(4,4) FRed(5,4) NNoColor(6,4) FBlue(7,4) FBlue(8,4)", s.Blocks());
 		s.Tap(4, 4).Tap(8, 4).Do("click Undo", "wait 1");
 		Assert.Equal(Level.State.Normal, s.Level().state);

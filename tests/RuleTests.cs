@@ -98,8 +98,9 @@ public class RuleTests {
 		s.Do("click Undo", "wait 1");
 		Assert.Equal("ERed(4,4) FRed(8,4) FRed(8,5)", s.Blocks());
 		Assert.Equal(Orientation.Right, ((ExpandBlock)s.Block(4, 4)).expandOrientation);
-		s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, -1).Do("click Undo", "wait 1");
+		s = new Session("Game", world: 5).Do("wait 1.5").Tap(6, -1).Do("click Undo", "wait 1").Tap(6, -1).Do("click Undo", "wait 1").Tap(6, -1).Do("click Undo", "wait 1");
 		Assert.Equal("RNoColor(6,-1) FRed(7,-1) FRed(8,-1) FRed(5,0)", s.Blocks());
+		Assert.Equal(5, s.Block(6, -1).transform.Cast<Transform>().Count(t => t.name == "RotateArea"));
 		s = new Session("Game", world: 666).Do("wait 1.5").Tap(5, 7, 3).Do("click Undo", "wait 1");
 		Assert.Equal("ABlack(5,7) FRed(4,4) FRed(5,4) FBlue(6,4)", s.Blocks());
 		s = new Session("Game", layout: File.ReadAllText(Path.Combine(Engine.resourcesPath, "Level1-2.txt"))).Do("wait 1.5").Tap(5, -1).Do("click Undo", "wait 1");
