@@ -178,7 +178,10 @@ public class LevelController : SceneController
 			state = State.Exiting;
 			pauseMenu.Hide(null);
 			audioSource.Play("PerspectiveChange");
-			if (levelTarget != null) levelTarget.Hide();
+			if (levelTarget != null)
+			{
+				levelTarget.Hide();
+			}
 			Run(new SequenceAnimation(new GenericAnimation[] {
 				new DelayAnimation(0.25f),
 				new CameraFadeToOrthographic(Camera.main.transform, 0.3f, 7.5f),

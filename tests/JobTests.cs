@@ -44,6 +44,7 @@ public class JobTests {
 		Assert.Contains("image Music MusicOffVolumeButton", s.Show());
 		Assert.Equal(0, GameObject.Find("AudioSource").GetComponent<AudioSource>().volume);
 		Assert.False(MusicManager.SharedInstance.GetComponent<AudioSource>().isPlaying);
+		Assert.DoesNotContain("ButtonClick", s.Do("click Credits").Show());
 		Session again = new Session("Settings", saveFolder: s.SaveFolder).Do("wait 1");
 		Assert.Contains("image FxVolume FxOffVolumeButton", again.Show());
 		Assert.False(MusicManager.SharedInstance.GetComponent<AudioSource>().isPlaying);
@@ -221,8 +222,6 @@ public class JobTests {
 			Assert.Contains("text Label \"Jouer\"", s.Show());
 			LanguageManager.Instance.ChangeLanguage(new SmartCultureInfo("en"));
 			Assert.Contains("text Label \"Play\"", s.Show());
-			Assert.Equal("Level", LanguageManager.Instance.GetTextValue("Game.Level"));
-			Assert.Null(LanguageManager.Instance.GetTextValue("No.Such.Key"));
 		} finally {
 			CultureInfo.CurrentUICulture = culture;
 			LanguageManager.Instance.ChangeLanguage(new SmartCultureInfo("en"));

@@ -134,7 +134,7 @@ namespace UnityEngine {
 	public class AudioClip : Object {}
 
 	public class AudioSource : Behaviour {
-		/// <summary>Every clip name played, in order, for the host to print.</summary>
+		/// <summary>Every clip name heard (played at a volume above 0), in order, for the host to print.</summary>
 		public static readonly List<string> played = new List<string>();
 
 		public float volume = 1;
@@ -144,7 +144,7 @@ namespace UnityEngine {
 
 		public void Play() {
 			isPlaying = clip != null;
-			if (isPlaying) {
+			if (isPlaying && volume > 0) {
 				played.Add(clip.name);
 			}
 		}
@@ -152,7 +152,7 @@ namespace UnityEngine {
 		public void Stop() => isPlaying = false;
 
 		public void PlayOneShot(AudioClip oneShot) {
-			if (oneShot != null) {
+			if (oneShot != null && volume > 0) {
 				played.Add(oneShot.name);
 			}
 		}
