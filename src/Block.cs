@@ -329,7 +329,7 @@ public abstract class Block : AnimatedBehaviour
 			{
 				c.Drop();
 			}
-			if(c.block2 == this && c.block2.GetType().Name == GetType().Name && c.block1.color == color)
+			if(c.block2 == this && c.block1.GetType().Name == GetType().Name && c.block1.color == color)
 			{
 				c.Drop();
 			}

@@ -239,7 +239,7 @@ public class Level : AnimatedBehaviour
 				}
 				else
 				{
-					SetState(State.GameLost, GameLossReason.TooManyLost);
+					losers++;
 				}
 			}
 			else

@@ -11,8 +11,12 @@ public class TextTranslation : MonoBehaviour {
 
 	void Awake() {
 		SetTranslation();
-		// Subscribed for the object's lifetime; it is never removed here.
+		// Subscribed for the object's lifetime; OnDestroy removes it.
 		LanguageManager.Instance.OnChangeLanguage += OnChangeLanguage;
+	}
+
+	void OnDestroy() {
+		LanguageManager.Instance.OnChangeLanguage -= OnChangeLanguage;
 	}
 
 	private void SetTranslation() {

@@ -45,9 +45,8 @@ public class WorldUI1 : WorldUI {
 				break;
 			case 4:
 				if(stepTimeElapsed < 1.5f) break;
-				// The final step never advances, so the title fade is asked for every frame;
-				// ShowTitle restarts it each time.
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

@@ -42,6 +42,7 @@ public class WorldUI2 : WorldUI {
 			case 4:
 				if(stepTimeElapsed < 1.5f) break;
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

@@ -68,10 +68,10 @@ public class WorldUI3 : WorldUI {
 				AdvanceStep();
 				break;
 			case 5:
-				// Last step: show the title 1.5 seconds after the final taps; the step never
-				// advances.
+				// Last step: show the title 1.5 seconds after the final taps.
 				if(stepTimeElapsed < 1.5f) break;
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

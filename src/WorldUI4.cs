@@ -42,9 +42,9 @@ public class WorldUI4 : WorldUI {
 				AdvanceStep();
 				break;
 			case 5:
-				// ShowTitle is called every frame from here on, restarting the fade each time.
 				if(stepTimeElapsed < 1.5f) break;
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

@@ -68,6 +68,7 @@ public class WorldUI5 : WorldUI {
 			case 8:
 				if(stepTimeElapsed < 1.5f) break;
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

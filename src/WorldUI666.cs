@@ -31,6 +31,7 @@ public class WorldUI666 : WorldUI {
 			case 3:
 				if(stepTimeElapsed < 1.5f) break;
 				ShowTitle();
+				AdvanceStep();
 				break;
 		}
 	}

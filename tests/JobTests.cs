@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using SmartLocalization;
 using UnityEngine;
@@ -82,10 +83,10 @@ public class JobTests {
 
 	[Fact]
 	public void WorldSelectionScrollsBetweenDemosAndOpensTheCentredWorld() {
-		Session s = new Session("WorldSelection").Do("wait 6");
+		Session s = new Session("WorldSelection").Do("wait 7");
 		string show = s.Show();
 		Assert.Equal(5, Regex.Matches(show, "image WorldIndicator").Count);
-		Assert.Contains("textmesh Title \"Fold\"", show);
+		Assert.Contains("textmesh Title \"Fold\" alpha 1 ", show);
 		s.Do("drag 700 360 400 360", "wait 3");
 		Assert.Contains("Swipe", AudioSource.played);
 		s.Do("tap 640 360", "wait 3");
@@ -192,7 +193,7 @@ public class JobTests {
 		Assert.True(PlayerData.SharedInstance.GetWorldDataById(666).visible);
 		s.Do("wait 8");
 		Assert.Equal(6, Regex.Matches(s.Show(), "image WorldIndicator").Count);
-		Assert.Contains("textmesh Title \"Area\"", s.Show());
+		Assert.Contains("textmesh Title \"Area\" alpha 1 ", s.Show());
 	}
 
 	[Fact]
@@ -222,6 +223,11 @@ public class JobTests {
 			Assert.Contains("text Label \"Jouer\"", s.Show());
 			LanguageManager.Instance.ChangeLanguage(new SmartCultureInfo("en"));
 			Assert.Contains("text Label \"Play\"", s.Show());
+			System.Func<int> listeners = () => ((System.Delegate)typeof(LanguageManager).GetField("OnChangeLanguage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LanguageManager.Instance)).GetInvocationList().Length;
+			int mainListeners = listeners();
+			Engine.LoadScene("Settings");
+			Engine.LoadScene("Main");
+			Assert.Equal(mainListeners, listeners());
 		} finally {
 			CultureInfo.CurrentUICulture = culture;
 			LanguageManager.Instance.ChangeLanguage(new SmartCultureInfo("en"));

@@ -87,6 +87,11 @@ public class RuleTests {
 		s = new Session("Game", world: 666, level: 1).Do("wait 1.5").Tap(2, 7, 3).Tap(7, 7, 3).Tap(4, 4);
 		Assert.Equal(Level.State.GameLost, s.Level().state);
 		Assert.Contains("More than one black block is left", s.Show());
+		s = Play("AreaColor 5 7 Black 3 3 5 3\nFold 4 4 Red\nFold 6 4 Red\nRotate 12 8 1 cw\n").Tap(5, 7, 3);
+		Assert.Equal(Level.State.Normal, s.Level().state);
+		s = Play("AreaColor 5 7 White 3 3 4 3\nFold 6 4 Blue\nExpand 7 4 White Right\nConnector 7 4 6 4\n").Tap(5, 7, 3);
+		Assert.Equal("FWhite(6,4)", s.Blocks().Split(' ')[0]);
+		Assert.Single(s.Level().connectors);
 	}
 
 	[Fact]

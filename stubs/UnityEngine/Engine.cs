@@ -131,12 +131,16 @@ namespace UnityEngine {
 					DestroyNow(child.gameObject);
 				}
 				o.transform.SetParent(null, false);
+				o.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToList().ForEach(b => Send(b, "OnDestroy"));
 				o.destroyed = true;
 				foreach (Component c in o.components) {
 					c.destroyed = true;
 				}
 				objects.Remove(o);
 			} else if (obj is Component c) {
+				if (c is MonoBehaviour b && b.awoken) {
+					Send(b, "OnDestroy");
+				}
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
 			}

@@ -107,7 +107,7 @@ namespace UnityEngine {
 		public bool enabled = true;
 	}
 
-	/// <summary>Awake, Start and Update are found by name and called by the engine's frame.</summary>
+	/// <summary>Awake, Start, Update and OnDestroy are found by name and called by the engine.</summary>
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken;
 		internal bool started;
