@@ -114,7 +114,7 @@ public class ExpandBlock : Block {
     public override void CopyTo(Block block) {
         base.CopyTo(block);
         ExpandBlock b = (ExpandBlock)block;
-        b.expandOrientation = this.expandOrientation;
+        b.SetExpandOrientation(this.expandOrientation);
         b.originalPosition = this.originalPosition;
     }
 

@@ -277,7 +277,7 @@ public class LevelSelectionController : SceneController {
 			if (PlayerData.SharedInstance.GetWorldDataById(worldId).GetLevelData(levelIndex).IsCompleted()) {
 				Transform extraBlockTransform = levelTransforms[levelIndex].FindChild("ExtraBlock");
 				// if the extra block is not down and there's no animation playing inside, run the animation
-				if (extraBlockTransform.position != Vector3.zero && GetAnimationCount(extraBlockTransform) == 0) {
+				if (extraBlockTransform.localPosition != Vector3.zero && GetAnimationCount(extraBlockTransform) == 0) {
 					// Slides the extra block to its local origin over 0.4 s.
 					Run(new TranslateLocalToAnimation(extraBlockTransform, 0.4f, Vector3.zero));
 				}

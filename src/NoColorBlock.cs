@@ -90,9 +90,9 @@ public class NoColorBlock : Block {
       Vector3 relativePosition = linkedBlock.transform.localPosition - transform.localPosition;
       NoColorLink link = links.ContainsKey(relativePosition) ? links[relativePosition] : null;
       // Links are keyed by offset to the neighbour, so a neighbour of a new colour at the same
-      // offset gets a fresh indicator; the old one is dropped by the sweep below because it is no
-      // longer in displayedLinks.
+      // offset gets a fresh indicator and the old one is removed here.
       if (link == null || linkedBlock.color != link.color) {  // Reused indicator cannot change color
+        if (link != null) RemoveLink(link);
         Transform t = ((GameObject)Instantiate(Resources.Load("NoColorLinkIndicator"))).transform;
         t.name = "NoColorLink";
         t.SetParent(transform, false);

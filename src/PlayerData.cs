@@ -18,9 +18,10 @@ public class PlayerData
 				if (File.Exists(Application.persistentDataPath + "/PlayerData.gd"))
 				{
 					BinaryFormatter bf = new BinaryFormatter();
-					FileStream file = File.Open (Application.persistentDataPath + "/PlayerData.gd", FileMode.Open);
-					sharedInstance = (PlayerData)bf.Deserialize(file);
-					file.Close();
+					using (FileStream file = File.Open (Application.persistentDataPath + "/PlayerData.gd", FileMode.Open))
+					{
+						sharedInstance = (PlayerData)bf.Deserialize(file);
+					}
 					
 					sharedInstance.CheckNewData();
 				}

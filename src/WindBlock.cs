@@ -279,6 +279,7 @@ public class WindBlock : Block {
             }
           }
           blockGroups.Remove(group);
+          i--;
           level.LinkBlocks();
         }
       } else {

@@ -173,7 +173,7 @@ public class WorldSelectionController : SceneController {
 
 		// Only the finger that started the drag moves the list; a null touch stands for mouse
 		// input.
-		if(touch != null && touch.Value.fingerId != startTouch.Value.fingerId) return;
+		if(touch != null && touch.Value.fingerId != startTouch?.fingerId) return;
 
 		// Velocity comes from the last move alone, capped at ±230 units per second.
 		scrollV = (touchPoint.x - previousTouchPoint.x) * 1.3f;
