@@ -142,11 +142,11 @@ public class AreaColorBlock : Block
 			return;
 		}
 
-		areaTransform.localScale = new Vector3(areaTransform.localScale.x, Mathf.Min(2.0f, areaTransform.localScale.y + .8f * Time.deltaTime * 10), areaTransform.localScale.z);
+		areaTransform.localScale = new Vector3(areaTransform.localScale.x, Mathf.Min(2.0f, areaTransform.localScale.y + LevelController.AREA_COLOR_SPEED * Time.deltaTime * 10), areaTransform.localScale.z);
 
 		foreach(Material material in areaTransform.GetComponent<MeshRenderer>().materials)
 		{
-			material.color = new UnityEngine.Color(material.color.r, material.color.g, material.color.b, Mathf.Min(material.color.a + .8f * Time.deltaTime, 1));
+			material.color = new UnityEngine.Color(material.color.r, material.color.g, material.color.b, Mathf.Min(material.color.a + LevelController.AREA_COLOR_SPEED * Time.deltaTime, 1));
 		}
 		
 		if(areaTransform.GetComponent<MeshRenderer>().materials[0].color.a == 1)

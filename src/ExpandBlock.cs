@@ -214,7 +214,7 @@ public class ExpandBlock : Block {
         switch (state) {
             case ExpandBlock.State.Expanding:
                 // 7 units per second.
-                transform.localPosition += expandDirection * 7 * Time.deltaTime;
+                transform.localPosition += expandDirection * LevelController.EXPAND_SPEED * Time.deltaTime;
                 transform.localScale = new Vector3(Mathf.Min(level.defaultScaleVector.x, transform.localScale.x + 0.01f), level.defaultScaleVector.y, Mathf.Min(level.defaultScaleVector.z, transform.localScale.z + 0.01f));
                 // The grid y axis runs opposite to world z, so the step in z is negated.
                 List<Block> blocksInDirection = level.BlocksAt(gridPoint + new Vector2(expandDirection.x, -expandDirection.z));

@@ -432,8 +432,8 @@ public class FoldBlock : Block {
         Vector3 vector = foldTargetBlock.transform.localPosition - transform.localPosition;
         // Moves 7 units per second; once less than one step remains (less 0.005) it snaps to the
         // target and the fold ends.
-        if (vector.magnitude > 7 * Time.deltaTime - 0.005f) {
-            vector = vector.normalized * 7 * Time.deltaTime;
+        if (vector.magnitude > LevelController.FOLD_SPEED * Time.deltaTime - 0.005f) {
+            vector = vector.normalized * LevelController.FOLD_SPEED * Time.deltaTime;
             transform.localPosition += vector;
             foreach (Block block in blocksToMove) {
                 block.Move(ref vector);

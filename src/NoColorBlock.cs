@@ -149,13 +149,13 @@ public class NoColorBlock : Block {
       return;
     }
     transform.localScale = new Vector3(
-        Mathf.Max(0, transform.localScale.x - 6*Time.deltaTime),
-        Mathf.Max(0, transform.localScale.y - 6*Time.deltaTime),
-        Mathf.Max(0, transform.localScale.z - 6*Time.deltaTime));
+        Mathf.Max(0, transform.localScale.x - LevelController.NO_COLOR_SPEED*Time.deltaTime),
+        Mathf.Max(0, transform.localScale.y - LevelController.NO_COLOR_SPEED*Time.deltaTime),
+        Mathf.Max(0, transform.localScale.z - LevelController.NO_COLOR_SPEED*Time.deltaTime));
     foldBlock.transform.localScale = new Vector3(
-        Mathf.Min(level.defaultScaleVector.x, foldBlock.transform.localScale.x + 6*Time.deltaTime),
-        Mathf.Min(level.defaultScaleVector.y, foldBlock.transform.localScale.y + 6*Time.deltaTime),
-        Mathf.Min(level.defaultScaleVector.z, foldBlock.transform.localScale.z + 6*Time.deltaTime));
+        Mathf.Min(level.defaultScaleVector.x, foldBlock.transform.localScale.x + LevelController.NO_COLOR_SPEED*Time.deltaTime),
+        Mathf.Min(level.defaultScaleVector.y, foldBlock.transform.localScale.y + LevelController.NO_COLOR_SPEED*Time.deltaTime),
+        Mathf.Min(level.defaultScaleVector.z, foldBlock.transform.localScale.z + LevelController.NO_COLOR_SPEED*Time.deltaTime));
     // Min clamps x to exactly defaultScaleVector.x, so this equality is reached; at 6 units per
     // second a scale of 1 takes about a sixth of a second.
     if (foldBlock.transform.localScale.x == level.defaultScaleVector.x) {

@@ -159,7 +159,7 @@ public class RotateBlock : Block {
       if (collisionFound) break;
     }
     // 5 degrees per frame, so a full quarter turn takes 18 frames regardless of frame rate.
-    transform.Rotate(new Vector3(0, clockwise ? 5 : -5, 0));
+    transform.Rotate(new Vector3(0, clockwise ? LevelController.ROTATE_SPEED : -LevelController.ROTATE_SPEED, 0));
     // Without a collision the turn ends at 90 degrees from the start; with one, on returning
     // within 5 degrees.
     if ((collisionFound && Mathf.Abs(Mathf.DeltaAngle(initialRotationAngle, transform.localRotation.eulerAngles.y)) <= 5) || (!collisionFound && Mathf.Abs(Mathf.DeltaAngle(initialRotationAngle, transform.localRotation.eulerAngles.y)) >= 90)) {  // Rotation ended

@@ -286,7 +286,7 @@ public class WindBlock : Block {
         foreach (Block block in group.blocks) {
           // Between steps blocks slide at 5.5 units per second, reaching the next cell in about
           // 0.18 seconds.
-          block.transform.localPosition += windDirection*5.5f*Time.deltaTime;
+          block.transform.localPosition += windDirection*LevelController.WIND_SPEED*Time.deltaTime;
         }
       }
     }
