@@ -131,19 +131,23 @@ namespace UnityEngine {
 					DestroyNow(child.gameObject);
 				}
 				o.transform.SetParent(null, false);
-				o.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToList().ForEach(b => Send(b, "OnDestroy"));
-				o.destroyed = true;
-				foreach (Component c in o.components) {
-					c.destroyed = true;
+				foreach (Component c in o.components.ToList()) {
+					MarkDestroyed(c);
 				}
+				o.destroyed = true;
 				objects.Remove(o);
 			} else if (obj is Component c) {
-				if (c is MonoBehaviour b && b.awoken) {
-					Send(b, "OnDestroy");
-				}
-				c.destroyed = true;
+				MarkDestroyed(c);
 				c.gameObject.components.Remove(c);
 			}
+		}
+
+		/// <summary>An awoken behaviour hears OnDestroy before it is marked destroyed.</summary>
+		private static void MarkDestroyed(Component c) {
+			if (c is MonoBehaviour b && b.awoken) {
+				Send(b, "OnDestroy");
+			}
+			c.destroyed = true;
 		}
 
 		internal static void LoadSceneLater(string name) => nextScene = name;
